@@ -1,0 +1,64 @@
+// Stand-in for the pendant SDK's message box: not modal, answered through a callback.
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace DRAVEVIO.Robotics.Tps.Windows.Forms
+{
+	public delegate void MessageBoxEventHandler(object sender, MessageBoxEventArgs e);
+
+	/// <summary>
+	/// The user's answer to a message box.
+	/// </summary>
+	public class MessageBoxEventArgs : EventArgs
+	{
+		private DialogResult _dialogResult;
+
+		public MessageBoxEventArgs(DialogResult dialogResult)
+		{
+			_dialogResult = dialogResult;
+		}
+
+		public DialogResult DialogResult
+		{
+			get { return _dialogResult; }
+		}
+	}
+
+	/// <summary>
+	/// Shows a message on top of the screen and returns at once; the callback, when given, gets
+	/// the answer. The stand-in shows every message with one OK button and no icon, which is all
+	/// the view asks for.
+	/// </summary>
+	public static class GTPUMessageBox
+	{
+		public static void Show(Control owner, MessageBoxEventHandler callback, string text, string caption,
+			MessageBoxIcon icon, MessageBoxButtons buttons)
+		{
+			Form box = new Form();
+			box.Text = caption;
+			box.Size = new Size(480, 260);
+			box.StartPosition = FormStartPosition.CenterScreen;
+			box.TopMost = true;
+
+			Label label = new Label();
+			label.Text = text;
+			label.Location = new Point(12, 12);
+			label.Size = new Size(440, 150);
+			box.Controls.Add(label);
+
+			System.Windows.Forms.Button ok = new System.Windows.Forms.Button();
+			ok.Text = DialogResult.OK.ToString();
+			ok.Location = new Point(372, 175);
+			ok.Click += delegate
+			{
+				box.Close();
+				box.Dispose();
+				if (callback != null)
+					callback(owner, new MessageBoxEventArgs(DialogResult.OK));
+			};
+			box.Controls.Add(ok);
+			box.Show();
+		}
+	}
+}

@@ -5,16 +5,12 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using DRAVEVIO.Robotics.Controllers;
-using DRAVEVIO.Robotics.Controllers.ConfigurationDomain;
 using DRAVEVIO.Robotics.Controllers.EventLogDomain;
-using DRAVEVIO.Robotics.Controllers.FileSystemDomain;
 using DRAVEVIO.Robotics.Controllers.IOSystemDomain;
-using DRAVEVIO.Robotics.Controllers.ProcessDomain;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Taf;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
-using DRAVEVIO.Robotics.Tps.Windows.Forms.TpsControls;
 
 using MenuItem = DRAVEVIO.Robotics.Tps.Windows.Forms.MenuItem;
 using MainMenu = DRAVEVIO.Robotics.Tps.Windows.Forms.MainMenu;

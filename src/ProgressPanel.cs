@@ -3,17 +3,13 @@ using System.Text;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
-using DRAVEVIO.Robotics.Controllers.ConfigurationDomain;
 using DRAVEVIO.Robotics.Controllers.IOSystemDomain;
 using DRAVEVIO.Robotics.Tps;
-using DRAVEVIO.Robotics.Tps.Forms;
 using DRAVEVIO.Robotics.Tps.Taf;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Windows;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
-using DRAVEVIO.Robotics.Tps.Runtime;
 using DRAVEVIO.Robotics.Tps.Controls;
-using DRAVEVIO.Robotics.GTPU.Windows.Forms;
 
 
 namespace DRAVEVIO.Robotics.Processes.Dispense

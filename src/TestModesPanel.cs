@@ -4,10 +4,7 @@ using System.Text;
 using DRAVEVIO.Robotics.Tps;
 using DRAVEVIO.Robotics.Tps.Taf;
 using DRAVEVIO.Robotics.Tps.Resources;
-using DRAVEVIO.Robotics.Tps.Forms;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
-using DRAVEVIO.Robotics.Tps.Runtime;
-using DRAVEVIO.Robotics.GTPU.Windows.Forms;
 using DRAVEVIO.Robotics.Tps.Windows;
 using DRAVEVIO.Robotics.Tps.Controls;
 

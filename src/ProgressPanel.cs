@@ -57,7 +57,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
             // means not active, otherwise the active signals decide.
             if (_dispenseSystem.GlobalState.IsDry)
                 _status = Status.Dry;
-            else if (DispenseView.SelectedDPTask.CurrentEq == String.Empty)
+            else if (DispenseView.SelectedDPTask.CurrentEq == "0")
                 _status = Status.NonActive;
             else
                 GetActiveStatus();
@@ -111,7 +111,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
     {
         if (_dispenseSystem.GlobalState.IsDry)
             _status = Status.Dry;
-        else if (DispenseView.SelectedDPTask.CurrentEq == String.Empty)
+        else if (DispenseView.SelectedDPTask.CurrentEq == "0")
             _status = Status.NonActive;
         else
             GetActiveStatus();

@@ -71,6 +71,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
                 if (_controller != null)
                 {
                     _eventLog = _controller.EventLog;
+                    _eventLog.MessageWritten += new MessageWrittenEventHandler(EventLog_MessageWritten);
                 }
             }
             catch (Exception)
@@ -111,8 +112,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
                     if (null != _eventLog)
                     {
                         // Removing a newly created delegate works because delegate equality
-                        // compares target and method. The matching += is not in this class, so
-                        // this only undoes a subscription made elsewhere.
+                        // compares target and method; this undoes the subscription made in the
+                        // constructor.
                         _eventLog.MessageWritten -= new MessageWrittenEventHandler(EventLog_MessageWritten);
                         _eventLog.Dispose();
                         _eventLog = null;

@@ -51,6 +51,20 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		}
 
 		/// <summary>
+		/// Adds a label to the main panel, in the font and size of the status panels' labels.
+		/// </summary>
+		protected TpsLabel AddLabel(string text, Point location)
+		{
+			TpsLabel label = new TpsLabel();
+			label.Font = TpsFont.Font10b;
+			label.Location = location;
+			label.Size = new Size(130, 20);
+			label.Title = text;
+			MainPanel.Controls.Add(label);
+			return label;
+		}
+
+		/// <summary>
 		/// Adds an item to the dialog's menu, before the Close item.
 		/// </summary>
 		protected MenuItem AddMenuItem(string textKey, EventHandler click)

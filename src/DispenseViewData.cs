@@ -45,12 +45,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		{
 			Text = _tpsRm.GetString("OPTGLD_COMMON_TXT_DATA");
 
-			TpsLabel lblTask = new TpsLabel();
-			lblTask.Font = TpsFont.Font10b;
-			lblTask.Location = new Point(8, 12);
-			lblTask.Size = new Size(130, 20);
-			lblTask.Title = _tpsRm.GetString("OPTGLD_STATUS_LBL_TASK");
-			MainPanel.Controls.Add(lblTask);
+			AddLabel(_tpsRm.GetString("OPTGLD_STATUS_LBL_TASK"), new Point(8, 12));
 
 			_cbTask = new ComboBox();
 			_cbTask.DropDownStyle = ComboBoxStyle.DropDownList;

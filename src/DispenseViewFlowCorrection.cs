@@ -46,12 +46,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 
 		private TextBox CreateCorrectionBox(string labelKey, int y)
 		{
-			TpsLabel label = new TpsLabel();
-			label.Font = TpsFont.Font10b;
-			label.Location = new Point(16, y);
-			label.Size = new Size(130, 20);
-			label.Title = _tpsRm.GetString(labelKey);
-			MainPanel.Controls.Add(label);
+			AddLabel(_tpsRm.GetString(labelKey), new Point(16, y));
 
 			TextBox box = new TextBox();
 			box.Font = TpsFont.Font10b;

@@ -37,18 +37,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		{
 			Text = _tpsRm.GetString("OPTGLD_MAIN_GRBOX_TESTMODES");
 
-			TpsLabel lblDryRun = new TpsLabel();
-			lblDryRun.Font = TpsFont.Font10b;
-			lblDryRun.Location = new Point(16, 25);
-			lblDryRun.Size = new Size(130, 20);
-			lblDryRun.Title = _tpsRm.GetString("OPTGLD_TESTMODES_LBL_DRYRUN");
-			MainPanel.Controls.Add(lblDryRun);
-
-			_lblDryRunValue = new TpsLabel();
-			_lblDryRunValue.Font = TpsFont.Font10b;
-			_lblDryRunValue.Location = new Point(146, 25);
-			_lblDryRunValue.Size = new Size(130, 20);
-			MainPanel.Controls.Add(_lblDryRunValue);
+			AddLabel(_tpsRm.GetString("OPTGLD_TESTMODES_LBL_DRYRUN"), new Point(16, 25));
+			_lblDryRunValue = AddLabel(string.Empty, new Point(146, 25));
 
 			_miSwitch = AddMenuItem("OPTGLD_TESTMODES_TXT_SWITCH", new EventHandler(_miSwitch_Click));
 			CancelItemEnabled = true;

@@ -8,21 +8,10 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 	public delegate void MessageBoxEventHandler(object sender, MessageBoxEventArgs e);
 
 	/// <summary>
-	/// The user's answer to a message box.
+	/// Passed to the callback when the user has answered.
 	/// </summary>
 	public class MessageBoxEventArgs : EventArgs
 	{
-		private DialogResult _dialogResult;
-
-		public MessageBoxEventArgs(DialogResult dialogResult)
-		{
-			_dialogResult = dialogResult;
-		}
-
-		public DialogResult DialogResult
-		{
-			get { return _dialogResult; }
-		}
 	}
 
 	/// <summary>
@@ -55,7 +44,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 				box.Close();
 				box.Dispose();
 				if (callback != null)
-					callback(owner, new MessageBoxEventArgs(DialogResult.OK));
+					callback(owner, new MessageBoxEventArgs());
 			};
 			box.Controls.Add(ok);
 			box.Show();

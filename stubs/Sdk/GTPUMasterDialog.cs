@@ -20,6 +20,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			_mainPanel = new Panel();
 			_mainPanel.Dock = DockStyle.Fill;
 			Controls.Add(_mainPanel);
+			// The pendant's view area has no window frame.
+			FormBorderStyle = FormBorderStyle.None;
 			Size = new Size(640, 390);
 		}
 

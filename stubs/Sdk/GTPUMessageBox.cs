@@ -47,7 +47,15 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 					callback(owner, new MessageBoxEventArgs());
 			};
 			box.Controls.Add(ok);
-			box.Show();
+
+			// Shown over its owner's view; an owner that is not on the screen yet gets it once shown.
+			Form ownerForm = (owner != null) ? owner.FindForm() : null;
+			if (ownerForm == null)
+				box.Show();
+			else if (ownerForm.Visible)
+				box.Show(ownerForm);
+			else
+				ownerForm.Shown += delegate { box.Show(ownerForm); };
 		}
 	}
 }

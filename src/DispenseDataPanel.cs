@@ -49,7 +49,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		
                	_controller         = new Controller();
                 // Both RAPID data handles are read from module DPBASE of the task selected at
-                // construction, so selecting another task later does not move this panel to it.
+                // construction; the target handle is taken again for the selected task at each
+                // target update, so the target follows a change of task.
                 _rapidData			= _controller.Rapid.GetRapidData(DispenseView.SelectedTask, "DPBASE", "int_dp_data");
                 _rapidPos			= _controller.Rapid.GetRapidData(DispenseView.SelectedTask, "DPBASE", "int_dp_posname");
 
@@ -221,6 +222,9 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
         {
             try
             {
+                _rapidPos.Dispose();
+                _rapidPos = _controller.Rapid.GetRapidData(DispenseView.SelectedTask, "DPBASE", "int_dp_posname");
+
                 // An equipment number of "0" is taken as no active equipment, and the target, bead
                 // and equipment labels are then cleared rather than filled.
                 if (DispenseView.SelectedDPTask.CurrentEq != "0") 

@@ -49,7 +49,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		/// </summary>
 		public event EventHandler TargetChanged;
 		/// <summary>
-		/// Raised on the controller's thread when the equipment number in int_dp_data changes.
+		/// Raised on the controller's thread when the equipment number or a flow correction in
+		/// int_dp_data changes.
 		/// </summary>
 		public event EventHandler EquipmentChanged;
 		/// <summary>
@@ -152,8 +153,10 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		{
 			string oldEq = _currentEq;
 			string oldBead = _currentBead;
+			string oldCorrF1 = _currentCorrF1;
+			string oldCorrF2 = _currentCorrF2;
 			GetCurrentEqValue();
-			if (_currentEq != oldEq)
+			if (_currentEq != oldEq || _currentCorrF1 != oldCorrF1 || _currentCorrF2 != oldCorrF2)
 				Raise(EquipmentChanged);
 			if (_currentBead != oldBead)
 				Raise(BeadChanged);

@@ -44,6 +44,9 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.Equal("SealRoof", Panel("_dispProgram", "_lblProgramValue").Text);
 			Assert.Equal("bead_roof", Panel("_dispData", "_lblBeadDataValue").Text);
 			Assert.Equal("Sealer 2", Panel("_dispData", "_lblEquipmentValue").Text);
+			Assert.Equal("p200", Panel("_dispData", "_lblTargetValue").Text);
+			Type("rapid T_ROB2 DPBASE int_dp_posname string \"p777\"");
+			Assert.Equal("p777", Panel("_dispData", "_lblTargetValue").Text);
 			// Equipment 2 shows flow 1 only.
 			Assert.Equal("100 %", Panel("_dispCorrFlow", "_lblFlow1CorrectionValue").Text);
 			Assert.Equal("", Panel("_dispCorrFlow", "_lblFlow2CorrectionValue").Text);
@@ -73,6 +76,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 
 			Type("rapid T_ROB1 DPBASE int_dp_data dpdata [2,\"bead_edge\",90,100]");
 			Assert.Equal("bead_edge", Panel("_dispData", "_lblBeadDataValue").Text);
+			Type("rapid T_ROB1 DPBASE int_dp_data dpdata [2,\"bead_edge\",80,100]");
+			Assert.Equal("80 %", Panel("_dispCorrFlow", "_lblFlow1CorrectionValue").Text);
 
 			Assert.True(Panel("_dispCorrFlow", "_btnFlowCorrections").Enabled);
 			Assert.False(Panel("_dispTestMode", "_btnTestModes").Enabled);

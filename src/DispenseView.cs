@@ -421,11 +421,17 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		{
 			try
 			{
-				// The data dialog keeps its own task selection; it is taken over when the view is
-				// deactivated while that dialog is open.
+				// The data dialog keeps its own task selection; it is taken over, with its task
+				// object and menu check, when the view is deactivated while that dialog is open.
 				if (_activeView == ActiveView.ProcessData)
 				{
 					SelectedTask = DispenseViewData.SelectedTask;
+					foreach (DispensingTask dpTask in _dispenseSystem.DispensingTasks)
+					{
+						if (dpTask.TaskName == SelectedTask)
+							_selectedDPTask = dpTask;
+					}
+					UpdateCheckedTask(SelectedTask);
 				}
 				DeactivateSubscriptions();
 				((ITpsViewActivation)_dispData).Deactivate();

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Processes.Dispense;
+using DRAVEVIO.Robotics.Tps.Taf;
 using Xunit;
 
 namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
@@ -51,6 +52,23 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 
 			Type("rapid T_ROB1 DPBASE int_dp_posname string \"p40\"");
 			Assert.Equal("p40", Panel("_dispData", "_lblTargetValue").Text);
+		}
+
+		[Fact]
+		public void ATaskChosenInTheDataViewIsTakenOverWhenTheViewIsDeactivated()
+		{
+			Start();
+			DispenseViewData data = OpenData();
+			Controls(data).OfType<ComboBox>().Single().SelectedItem = "T_ROB2";
+
+			((ITpsViewActivation)View).Deactivate();
+			((ITpsViewActivation)View).Activate();
+			Close(data);
+
+			Assert.Equal(new[] { false, true }, View.Menu.MenuItems[2].MenuItems.Cast<System.Windows.Forms.MenuItem>().Select(item => item.Checked));
+			Assert.Equal("T_ROB2", Panel("_dispProgram", "_lblTaskValue").Text);
+			Type("rapid T_ROB2 DPBASE int_dp_data dpdata [2,\"bead_edge\",100,100]");
+			Assert.Equal("bead_edge", Panel("_dispData", "_lblBeadDataValue").Text);
 		}
 
 		[Fact]

@@ -57,14 +57,15 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
                 InitializeComponentNoDesigner();
 
                 // Handles and labels must exist before these calls, since the update methods write
-                // to the labels and read _rapidPos; any failure in this block is swallowed,
-                // leaving a blank or partly built panel.
+                // to the labels and read _rapidPos; a failure in this block is passed on to the
+                // view, which reports it as a startup failure.
                 UpdateTarget();
 
                 UpdateBeadAndEquipment();
 			}
 			catch(Exception)
 			{	
+				throw;
 			}
 		}
 

@@ -54,9 +54,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
             _dispenseSystem = dpSys;
             _tpsRm = tpsRM;
 
-            // Any failure here is swallowed, so the panel can still be built with _eventLog left
-            // null. UpdateEventMessage reads _eventLog without a null check once an error signal
-            // is active.
+            // A failure here is passed on to the view, which reports it as a startup failure, so
+            // no panel is left without its event log.
             try
             {
                 _normalStatus = _tpsRm.GetString("OPTGLD_STATUS_LBL_NOERROR");
@@ -76,6 +75,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
             }
             catch (Exception)
             {
+                throw;
             }
         }
         #endregion
@@ -121,10 +121,11 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 
                     if (_statusErrorSignals != null)
                     {
-                        // Only the handlers are detached. Subscribe() is not reversed here.
+                        // The handlers are detached and the controller subscriptions released.
                         foreach (StatusSignal s in _statusErrorSignals)
                         {
                             s.StatusSignalChanged -= new EventHandler(s_StatusSignalChanged);
+                            s.UnSubscribe();
                         }
                         _statusErrorSignals = null;
                     }
@@ -262,9 +263,13 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
         private void UpdateEventMessage()
         {
             bool hasActiveSignal = false;
-            // _statusErrorSignals must already be built by SubscribeErrorSignal. When the list is
-            // empty, the panel is cleared.
-            foreach (StatusSignal s in _statusErrorSignals)
+            // The list is built by SubscribeErrorSignal and is null once unsubscribed, which can
+            // happen on the UI thread while a change is handled here. When the list is empty, the
+            // panel is cleared.
+            List<StatusSignal> statusErrorSignals = _statusErrorSignals;
+            if (statusErrorSignals == null)
+                return;
+            foreach (StatusSignal s in statusErrorSignals)
             {
                 if (s.Value != 0)
                 {
@@ -297,8 +302,13 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
                                 // because the > comparison is false.
                                 if (message.SequenceNumber > lastMessage.SequenceNumber)
                                 {
+                                    lastMessage.Dispose();
                                     lastMessage = message;
                                 }
+                            }
+                            if (message != lastMessage)
+                            {
+                                message.Dispose();
                             }
                         }
                     }
@@ -312,8 +322,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
                         this.Invoke(_clearEvent);
                     }
 
-                    // The message is disposed only after the synchronous Invoke has finished using
-                    // it. Messages that were enumerated but not kept are not disposed here.
+                    // The kept message is disposed only after the synchronous Invoke has finished
+                    // using it; the others were disposed in the loop above.
                     if (null != lastMessage)
                     {
                         lastMessage.Dispose();
@@ -414,8 +424,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
         }
 
         /// <summary>
-        /// Sets the list to null. If a signal change arrives after this, UpdateEventMessage would
-        /// enumerate null.
+        /// Sets the list to null; a signal change that arrives after this changes nothing.
         /// </summary>
         public void UnsubscribeErrorSignal()
         {
@@ -424,6 +433,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
                 foreach (StatusSignal s in _statusErrorSignals)
                 {
                     s.StatusSignalChanged -= new EventHandler(s_StatusSignalChanged);
+                    s.UnSubscribe();
                 }
                 _statusErrorSignals = null;
             }

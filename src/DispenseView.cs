@@ -715,6 +715,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		{
 			try
 			{
+				// Removed first, so an activation while already subscribed adds no second copy.
+				_dispenseSystem.GlobalState.SimulatedChanged -= new EventHandler(GlobalState_SimulatedChanged);
 				_dispenseSystem.GlobalState.SimulatedChanged += new EventHandler(GlobalState_SimulatedChanged);
 				// ProcessData adds no controller subscriptions; only Status and ProcessSignals do.
 				switch (_activeView)
@@ -830,9 +832,14 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 				if (equipment.ActiveSignal != null)
 					equipment.ActiveSignal.ActiveSignalChanged += new EventHandler(on_ActiveChanged);
 			}
+			// Handlers that ActivateSubscriptions or a task change may already have added are
+			// removed first, so each is attached once.
+			_dispenseSystem.GlobalState.SimulatedChanged -= new EventHandler(GlobalState_SimulatedChanged);
 			_dispenseSystem.GlobalState.SimulatedChanged += new EventHandler(GlobalState_SimulatedChanged);
 			_selectedDPTask.TargetChanged += new EventHandler(on_TargetChanged);
+            _selectedDPTask.EquipmentChanged -= new EventHandler(on_CurEqChanged);
             _selectedDPTask.EquipmentChanged += new EventHandler(on_CurEqChanged);
+            _selectedDPTask.BeadChanged -= new EventHandler(on_BeadChanged);
             _selectedDPTask.BeadChanged += new EventHandler(on_BeadChanged);
             
         }
@@ -851,9 +858,13 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 				}
 			}
 
-			_selectedDPTask.TargetChanged -= new EventHandler(on_TargetChanged);
-			_selectedDPTask.EquipmentChanged -= new EventHandler(on_CurEqChanged);
-            _selectedDPTask.BeadChanged -= new EventHandler(on_BeadChanged);
+			// No task is selected after a startup failure.
+			if (_selectedDPTask != null)
+			{
+				_selectedDPTask.TargetChanged -= new EventHandler(on_TargetChanged);
+				_selectedDPTask.EquipmentChanged -= new EventHandler(on_CurEqChanged);
+				_selectedDPTask.BeadChanged -= new EventHandler(on_BeadChanged);
+			}
   
 		}
 
@@ -955,8 +966,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 				if (SelectedTask != oldSelectedTask)
 				{
 					// These handlers are removed from the old task before the switch; the loop
-					// below adds them to the new task, and ActivateSubscriptions adds them again
-					// through ActivateStatusEventSubscriptions.
+					// below adds them to the new task, and ActivateStatusEventSubscriptions keeps
+					// one copy of each.
 					_selectedDPTask.EquipmentChanged -= new EventHandler(on_CurEqChanged);
                     _selectedDPTask.BeadChanged -= new EventHandler(on_BeadChanged);
 					DeactivateSubscriptions();

@@ -335,7 +335,6 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 			_dispFault.Size = new Size(256, 106);
 			_dispFault.Location = new Point(384, 212);
 
-			int noOfTasks = _dispenseSystem.NoOfDpTasks;
 			ArrayList dpTasks = _dispenseSystem.DispensingTasks;
 
 			// create main menu
@@ -345,11 +344,11 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 			// added to the menu when there are two or more tasks.
 			_miTask = new MenuItem();
 			// create data menu-item
-			MenuItem miFile = new MenuItem();
-			miFile.Text = _tpsRm.GetString("OPTGLD_COMMON_TXT_DATA");
-			miFile.DockToRight = false;
-			miFile.Click += new EventHandler(_miData_Click);
-			menuMain.MenuItems.Add(miFile);
+			MenuItem miData = new MenuItem();
+			miData.Text = _tpsRm.GetString("OPTGLD_COMMON_TXT_DATA");
+			miData.DockToRight = false;
+			miData.Click += new EventHandler(_miData_Click);
+			menuMain.MenuItems.Add(miData);
 
 			// create signals menu-item
 			miSignals = new MenuItem();
@@ -594,7 +593,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 			{
 				// The handler is detached before CloseMe so closing does not raise this handler
 				// again. The view then returns to Status and resubscribes.
-				if (sender is DRAVEVIO.Robotics.Tps.Windows.Forms.GTPUMasterDialog)
+				if (sender is GTPUMasterDialog)
 				{
 					DeactivateSubscriptions();
 					GTPUMasterDialog dlg = (GTPUMasterDialog)sender;
@@ -949,7 +948,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 				foreach (MenuItem item in _miTask.MenuItems)
 				{
 					// Items are matched by their text, which is the task name.
-					item.Checked = (selectedTaskName == item.Text) ? true : false;
+					item.Checked = (selectedTaskName == item.Text);
 				}
 			}
 		}

@@ -289,17 +289,17 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
         {
             try
             {
-                string tempToolName = _rapidPos.Value.ToString();
+                string targetName = _rapidPos.Value.ToString();
 
                 // The RAPID string value is reported with surrounding double quotes, which are
                 // stripped before display; an empty name shows as "*", e.g. "\"\"" becomes "*".
-                tempToolName = tempToolName.Trim(new char[] { '\"' });
+                targetName = targetName.Trim(new char[] { '\"' });
 
-                if (string.IsNullOrEmpty(tempToolName))
+                if (string.IsNullOrEmpty(targetName))
                 {
-                    tempToolName = "*";
+                    targetName = "*";
                 }
-                return tempToolName;
+                return targetName;
             }
             catch (Exception)
             {

@@ -153,8 +153,6 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
         /// </summary>
         private void InitializeComponentNoDesigner()
         {
-            ComponentResourceManager resources = new ComponentResourceManager(typeof(FaultStatusPanel));
-
             _grpFaultStatus = new TpsCtrlGroupBox();
             _lblFaultStatus = new TpsLabel();
             _picBoxMessageType = new PictureBox();
@@ -199,7 +197,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
             _btnFaultStatus.Location = new Point(210, 58);
             _btnFaultStatus.TabIndex = 1;
             _btnFaultStatus.Text = "";
-            _btnFaultStatus.TextAlign = 0;
+            _btnFaultStatus.TextAlign = ContentAlignmentDRAVEVIO.TopLeft;
             _btnFaultStatus.Click += new EventHandler(FaultStatus_Click);            
 
 
@@ -246,8 +244,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
         {         
             // The sender is compared with the current view, so a Closing event from a view that
             // was already replaced does nothing.
-            GTPUMasterDialog m_EventView = sender as GTPUMasterDialog;
-            if (m_EventView == _dispenseFaultView)
+            GTPUMasterDialog closingView = sender as GTPUMasterDialog;
+            if (closingView == _dispenseFaultView)
             {
                 _dispenseFaultView.Closing -= new CancelEventHandler(DispenseFaultViewClosing);                
                 _dispenseFaultView.CloseMe();

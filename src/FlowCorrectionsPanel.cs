@@ -122,7 +122,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
             _btnFlowCorrections.Location = new Point(145, 58);
             _btnFlowCorrections.TabIndex = 0;
             _btnFlowCorrections.Text = "";
-            _btnFlowCorrections.TextAlign = 0;
+            _btnFlowCorrections.TextAlign = ContentAlignmentDRAVEVIO.TopLeft;
             _btnFlowCorrections.Click += new EventHandler(FlowCorrections_Click);		
             // 
             // FlowCorrections
@@ -149,10 +149,10 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
         #region Flow Correction View Closing
         private void FlowCorrectionViewClosing(Object sender, CancelEventArgs args)
         {
-            GTPUMasterDialog m_EventView = sender as GTPUMasterDialog;
+            GTPUMasterDialog closingView = sender as GTPUMasterDialog;
             // Whichever view closes, the corrections are refreshed afterwards, because the view
             // may have changed them.
-            if (m_EventView == _flowCorrectionView)
+            if (closingView == _flowCorrectionView)
             {
                 _flowCorrectionView.Closing -= new CancelEventHandler(FlowCorrectionViewClosing);                
                 _flowCorrectionView.CloseMe();
@@ -179,17 +179,15 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
                 return;//do nothing                
             }
 
-            GuiConfig_Equipment eqConf;
             int flCorConfig;
             int flValueConfig;
 
-            foreach (GuiConfig_Equipment geqC in _dispenseSystem.GuiConfigs)
+            foreach (GuiConfig_Equipment eqConf in _dispenseSystem.GuiConfigs)
             {
                 // Find GUI config block for selected equipment
-                if (geqC.EqNo == Convert.ToInt32(eqNo))
+                if (eqConf.EqNo == Convert.ToInt32(eqNo))
                 {
-                    eqConf = geqC;
-                    // Set Correction 0
+                    // Set the flow 1 correction
                     if (eqConf.ViewFlow1)
                     {
                         // The task correction and the global correction are both percentages, and
@@ -216,7 +214,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
                         // unchanged.
                         _lblFlow1CorrectionValue.Text = string.Empty;
                     }
-                    // Set Correction 1
+                    // Set the flow 2 correction
                     if (eqConf.ViewFlow2)
                     {
                         flCorConfig = int.Parse(DispenseView.SelectedDPTask.CurrentCorrF2);

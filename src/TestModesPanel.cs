@@ -123,7 +123,6 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
     private void InitializeComponentNoDesigner()
     {
         //Create the control..
-        System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TestModesPanel));
        
         _btnTestModes = new Button();
         _lblTestMode = new TpsLabel();
